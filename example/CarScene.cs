@@ -72,10 +72,11 @@ public class CarScene {
         Input.Axes["Vertical"] = Value("vertical");
         Input.Axes["Horizontal"] = Value("horizontal");
         Body.velocity = new Vector3(0, 0, Value("velocity"));
+        float rpm = Value("rpm"), height = Value("height"), slip = Value("slip");
         for (int i = 0; i < 4; i++) {
-            Colliders[i].rpm = Value("rpm");
-            Colliders[i].transform.position = places[i] + new Vector3(0, Value("height"), 0);
-            Colliders[i].groundHit = new WheelHit { point = new Vector3(places[i].x, 0, places[i].z), sidewaysSlip = Value("slip") };
+            Colliders[i].rpm = rpm;
+            Colliders[i].transform.position = places[i] + new Vector3(0, height, 0);
+            Colliders[i].groundHit = new WheelHit { point = new Vector3(places[i].x, 0, places[i].z), sidewaysSlip = slip };
         }
         Engine.Frame(Value("dt", 0.02f), words.TryGetValue("keys", out string keys) ? keys.Split(',') : new string[0]);
     }
