@@ -81,8 +81,10 @@ public class CarEngine : MonoBehaviour {
     EngineRPM = (FrontLeftWheel.rpm + FrontRightWheel.rpm) / 2 * GearRatio[CurrentGear];  // We will simulate the shifting, I think this much is pretty simple
     //engine sounds
     ShiftGears();
-    // Volume only changes while at or below 0.85, e.g. MaxEngineRPM 3000 at 2000 rpm gives 1.0.
-    if(audio.volume <= 0.85f) audio.volume = Mathf.Abs(MaxEngineRPM / EngineRPM) - 0.5f; // Engine volume change
+    // The new volume is taken only when at or below 0.85, e.g. MaxEngineRPM 3000 at 2500 rpm gives 0.7;
+    // at 2000 rpm (1.0) the volume keeps its last value.
+    float volume = Mathf.Abs(MaxEngineRPM / EngineRPM) - 0.5f;
+    if(volume <= 0.85f) audio.volume = volume; // Engine volume change
     // Pitch runs from 1 at zero rpm toward 2 at MaxEngineRPM; values of 1.5 or more drop by 0.5,
     // e.g. 1.6 becomes 1.1.
     audio.pitch = Mathf.Abs(EngineRPM / MaxEngineRPM) + 1;

@@ -54,16 +54,16 @@ public class CarTests {
     }
 
     [Fact]
-    public void EngineSoundFollowsRpmAndVolumeFreezesAbove085() {
+    public void EngineSoundFollowsRpmAndVolumeSkipsValuesAbove085() {
         CarScene scene = Run("rpm=2500");
         AudioSource engine = scene.Body.audio;
         Assert.Equal(0.7f, engine.volume, 4);
         Assert.Equal(1.3333f, engine.pitch, 3);
         scene.Step("rpm=1000");
-        Assert.Equal(2.5f, engine.volume, 4);
+        Assert.Equal(0.7f, engine.volume, 4);
         Assert.Equal(1.3333f, engine.pitch, 3);
-        scene.Step("rpm=2500");
-        Assert.Equal(2.5f, engine.volume);
+        scene.Step("rpm=3000");
+        Assert.Equal(0.5f, engine.volume, 4);
     }
 
     [Fact]
