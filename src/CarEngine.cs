@@ -189,28 +189,20 @@ public class CarEngine : MonoBehaviour {
              BackLeftWheel.brakeTorque = 200.0f;
              BackRightWheel.brakeTorque = 200.0f;
          }
-            float extremumValue1 = 5;
-            SetSidewaysExtremum(BackLeftWheel, extremumValue1); 
-            float extremumValue2 = 5;
-            SetSidewaysExtremum(BackRightWheel, extremumValue2);  
-            float extremumValue3 = 1000;
-            SetSidewaysExtremum(FrontLeftWheel, extremumValue3); 
-            float extremumValue4 = 1000;
-            SetSidewaysExtremum(FrontRightWheel, extremumValue4); 
+            SetSidewaysExtremum(BackLeftWheel, 5);
+            SetSidewaysExtremum(BackRightWheel, 5);
+            SetSidewaysExtremum(FrontLeftWheel, 1000);
+            SetSidewaysExtremum(FrontRightWheel, 1000);
      }   
          if (Input.GetKeyUp(KeyCode.Space)) 
 	   {
 	        // Releasing Space clears the rear brake and gives all four wheels the same grip again.
 	        BackLeftWheel.brakeTorque = 0.0f;
             BackRightWheel.brakeTorque = 0.0f;
-            float extremumValue5 = 20000;
-            SetSidewaysExtremum(BackLeftWheel, extremumValue5);   
-            float extremumValue6 = 20000;
-            SetSidewaysExtremum(BackRightWheel, extremumValue6);                
-            float extremumValue7 = 20000;
-            SetSidewaysExtremum(FrontLeftWheel, extremumValue7); 
-            float extremumValue8 = 20000;
-            SetSidewaysExtremum(FrontRightWheel, extremumValue8); 
+            SetSidewaysExtremum(BackLeftWheel, 20000);
+            SetSidewaysExtremum(BackRightWheel, 20000);
+            SetSidewaysExtremum(FrontLeftWheel, 20000);
+            SetSidewaysExtremum(FrontRightWheel, 20000);
 	   }
 	   // Lights switch on below -2 and off above -1; in between they keep their last state.
 	   // Reversing overrides the S brake-light colour.
