@@ -47,7 +47,7 @@ public class CarEngine : MonoBehaviour {
         float CenterOfMassFix = -1.5f;// Center Of Mass for the y axis
         Vector3 centerOfMass = rigidbody.centerOfMass;
         // Only y is overwritten, to a fixed local -1.5; x and z keep their computed values.
-        centerOfMass.y = centerOfMass.y = CenterOfMassFix;
+        centerOfMass.y = CenterOfMassFix;
         rigidbody.centerOfMass = centerOfMass;
     }
     /// <summary>
