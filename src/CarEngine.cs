@@ -249,16 +249,16 @@ public class CarEngine : MonoBehaviour {
 	
         // gear down
         if (EngineRPM <= MinEngineRPM) {
-            int AppropriateGear1 = CurrentGear;
+            int AppropriateGear = CurrentGear;
 	
             // Downshift scans from the highest index for the first gear above MinEngineRPM.
             for (int j = GearRatio.Length-1; j >= 0; j--) {
                 if (FrontLeftWheel.rpm * GearRatio[j] > MinEngineRPM ) {
-                    AppropriateGear1 = j;
+                    AppropriateGear = j;
                     break;
                 }
             }
-            CurrentGear = AppropriateGear1;
+            CurrentGear = AppropriateGear;
         }
     }
 
